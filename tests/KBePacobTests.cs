@@ -167,7 +167,8 @@ namespace KBePacobBD.Tests
             kbe.Set_Appserver("localhost", port);
             canal = Canal();
             // Mono's client channel never faults by itself, so the test faults it.
-            object interno = RemotingServices.GetRealProxy(canal).GetType().GetField("channel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(RemotingServices.GetRealProxy(canal));
+            object proxy = RemotingServices.GetRealProxy(canal);
+            object interno = proxy.GetType().GetField("channel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(proxy);
             typeof(CommunicationObject).GetMethod("Fault", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(interno, null);
             Assert.Equal(CommunicationState.Faulted, canal.State);
             kbe.Dispose();
