@@ -370,9 +370,9 @@ namespace KBePacobBD
                 Object[] data_in = (object[])p_data_in;
 
 
-                object[] ss;
-                int i = com.ProgramLogin(data_in, out ss, out p_txtError);
-                p_data_out = ss;
+                object[] data_out;
+                int i = com.ProgramLogin(data_in, out data_out, out p_txtError);
+                p_data_out = data_out;
                 return i;
             }
             catch (System.ServiceModel.FaultException fe)
@@ -420,9 +420,9 @@ namespace KBePacobBD
             try
             {
 
-                Object[] ss;
-                int i = com.Generic(data_in, out ss);
-                pDataOUT = ss;
+                Object[] data_out;
+                int i = com.Generic(data_in, out data_out);
+                pDataOUT = data_out;
                 return i;
             }
             catch (System.ServiceModel.FaultException fe)
@@ -505,10 +505,10 @@ namespace KBePacobBD
             try
             {
                 object[] array = (object[])pArrPrograma;
-                object[] ss;
+                object[] data_out;
 
-                com.BuscarPathProgramaArreglo(array, pStParams, pStTipUsua, pStCodUsua, out ss);
-                pDataOUT = ss;
+                com.BuscarPathProgramaArreglo(array, pStParams, pStTipUsua, pStCodUsua, out data_out);
+                pDataOUT = data_out;
             }
             catch (System.ServiceModel.FaultException fe)
             {
@@ -594,9 +594,9 @@ namespace KBePacobBD
             try
             {
                 object[] array = (object[])pDataIN;
-                object[] ss;
-                int i = com.EjecutarSQL(array, out ss, out pStError);
-                pDataOUT = ss;
+                object[] data_out;
+                int i = com.EjecutarSQL(array, out data_out, out pStError);
+                pDataOUT = data_out;
                 return i;
             }
             catch (System.ServiceModel.FaultException fe)
@@ -610,18 +610,18 @@ namespace KBePacobBD
 
                 // The same local holds the input and then receives the output array. The input is
                 // read before the call assigns the output.
-                int sss = com.EjecutarSQL(inDataOUT, out inDataOUT, out pStError);
+                int i = com.EjecutarSQL(inDataOUT, out inDataOUT, out pStError);
                 pDataOUT = inDataOUT;
-                return sss;
+                return i;
             }
             catch (System.TimeoutException)
             {
                 this.InicializaServer();
                 object[] inDataOUT = (object[])pDataIN;
 
-                int sss = com.EjecutarSQL(inDataOUT, out inDataOUT, out pStError);
+                int i = com.EjecutarSQL(inDataOUT, out inDataOUT, out pStError);
                 pDataOUT = inDataOUT;
-                return sss;
+                return i;
             }
             catch (Exception ex)
             {
