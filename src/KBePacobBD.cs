@@ -535,8 +535,7 @@ namespace KBePacobBD
             try
             {
                 object[] array = (object[])pDataIN;
-                int ss = com.GenerarRMT(array);
-                return ss;
+                return com.GenerarRMT(array);
             }
             catch (System.ServiceModel.FaultException fe)
             {
@@ -559,10 +558,9 @@ namespace KBePacobBD
 
         public void AsignaEmpresa(Object pDataIN)
         {
-            object[] array = new object[] { };
             try
             {
-                 array = (object[])pDataIN;
+                object[] array = (object[])pDataIN;
                 com.AsignaEmpresa(array);
             }
             catch (System.ServiceModel.FaultException fe)
