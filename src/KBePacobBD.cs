@@ -147,7 +147,7 @@ namespace KBePacobBD
                 Params = "";
             }
             object[] array;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 array = (object[])Params;
             }
