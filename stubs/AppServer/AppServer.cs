@@ -34,7 +34,7 @@ namespace AppServer
         {
             string port = args.Length > 0 ? args[0] : "8090";
             ServiceHost host = Abrir(port);
-            Console.WriteLine("Application server stand-in listening on net.tcp://localhost:" + port + "/");
+            Console.WriteLine("Application server stand-in listening on " + host.Description.Endpoints[0].Address);
             if (Console.ReadLine() == null)
             {
                 // Standard input is closed: serve until the process is ended.
